@@ -12,12 +12,14 @@ namespace RunAction
     /// </summary>
     internal static class Program
     {
+        private const string Usage = "usage: RunAction <ActionName> [NAME=value ...]";
+
         private static int Main(string[] args)
         {
             MethodInfo action = args.Length == 0 ? null : typeof(CustomActions).GetMethod(args[0], BindingFlags.Public | BindingFlags.Static);
             if (action == null || action.GetCustomAttribute<CustomActionAttribute>() == null)
             {
-                Console.Error.WriteLine("usage: RunAction <ActionName> [NAME=value ...]");
+                Console.Error.WriteLine(Usage);
                 return 2;
             }
 
@@ -27,7 +29,7 @@ namespace RunAction
                 int separator = args[i].IndexOf('=');
                 if (separator < 1)
                 {
-                    Console.Error.WriteLine("usage: RunAction <ActionName> [NAME=value ...]");
+                    Console.Error.WriteLine(Usage);
                     return 2;
                 }
                 session[args[i].Substring(0, separator)] = args[i].Substring(separator + 1);
