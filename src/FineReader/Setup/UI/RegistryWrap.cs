@@ -27,7 +27,9 @@ namespace FineReader.Setup.UI
         {
             // Throws NullReferenceException if subKey does not exist. If it has no children, "" is
             // returned.
-            var keys = OpenBaseKey(location).OpenSubKey(subKey, false).GetSubKeyNames();
+            RegistryKey key = OpenBaseKey(location).OpenSubKey(subKey, false);
+            var keys = key.GetSubKeyNames();
+            key.Close();
 
             return keys.Length == 0 ? "" : keys[0];
         }

@@ -218,6 +218,8 @@ namespace Torlatix.Install.FineReader.InstallTools
                     prc.StartInfo.Arguments = runArg;
                 }
                 prc.StartInfo.CreateNoWindow = createNoWindow;
+                // CreateNoWindow is ignored under shell execute, so a hidden run starts directly.
+                prc.StartInfo.UseShellExecute = !createNoWindow;
                 // Start throws if the file cannot be launched, and that failure fails the action.
                 // The exit code is never checked.
                 prc.Start();
@@ -226,6 +228,7 @@ namespace Torlatix.Install.FineReader.InstallTools
                 {
                     prc.WaitForExit();
                 }
+                prc.Dispose();
             }
             catch (Exception e)
             {
@@ -369,6 +372,7 @@ namespace Torlatix.Install.FineReader.InstallTools
                         // package's ProductVersion.
                         regUninstall.SetValue(ProductVersion, versionStr);                    
                         SessionExt.Log(session, "SetActualProductVersion set version: " + versionStr);
+                        regUninstall.Close();
                     }
                     else
                     {
@@ -376,6 +380,7 @@ namespace Torlatix.Install.FineReader.InstallTools
                     }
 
                     depKey.Flush();
+                    depKey.Close();
                 }
             }
             catch (UnauthorizedAccessException e)

@@ -48,12 +48,20 @@ namespace Torlatix.Install.FineReader.InstallTools
             bool IsLock = false;
             for (int i = 0; i < dirs.Length; i++)
             {
-                // Prefix match, so an exclusion of "C:\A\B" also spares the sibling "C:\A\Bin".
-                // Excluded subtrees stay in place, so the parent's Delete below then fails and
-                // reports a lock.
-                if (excludeSubFolder.IsEmpty() || (!excludeSubFolder.IsEmpty() && !dirs[i].StartsWith(excludeSubFolder)))
+                // Path prefix match on whole folder names, so an exclusion of "C:\A\B" spares
+                // "C:\A\B" but not the sibling "C:\A\Bin". Excluded subtrees stay in place, so the
+                // parent's Delete below then fails and reports a lock.
+                if (excludeSubFolder.IsEmpty() || (!excludeSubFolder.IsEmpty() && !(dirs[i] + Path.DirectorySeparatorChar).StartsWith(excludeSubFolder.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar)))
                 {
-                    IsLock = session.delTree(dirs[i], excludeSubFolder) || IsLock;
+                    try
+                    {
+                        IsLock = session.delTree(dirs[i], excludeSubFolder) || IsLock;
+                    }
+                    catch (Exception e)
+                    {
+                        SessionExt.Log(session, "Cannot remove: " + dirs[i] + ". " + e.Message);
+                        IsLock = true;
+                    }
                 }
             }
 
