@@ -46,12 +46,13 @@ namespace Torlatix.Install.FineReader.InstallTools
             string[] files = Directory.GetFiles(dir);
             string[] dirs = Directory.GetDirectories(dir);
             bool IsLock = false;
+            string excludePrefix = excludeSubFolder.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             for (int i = 0; i < dirs.Length; i++)
             {
                 // Path prefix match on whole folder names, so an exclusion of "C:\A\B" spares
                 // "C:\A\B" but not the sibling "C:\A\Bin". Excluded subtrees stay in place, so the
                 // parent's Delete below then fails and reports a lock.
-                if (excludeSubFolder.IsEmpty() || (!excludeSubFolder.IsEmpty() && !(dirs[i] + Path.DirectorySeparatorChar).StartsWith(excludeSubFolder.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar)))
+                if (excludeSubFolder.IsEmpty() || (!excludeSubFolder.IsEmpty() && !(dirs[i] + Path.DirectorySeparatorChar).StartsWith(excludePrefix)))
                 {
                     try
                     {
