@@ -345,16 +345,16 @@ namespace Torlatix.Install.FineReader.InstallTools
                 // The bundle's dependency key under HKCR. Its unnamed default value holds the
                 // product code that names the uninstall entry.
                 const String DependencyKey = @"Installer\Dependencies\{F160000C-0000-9999-9999-074957833700}";
-                const String NameProductCodeInDepencies = @"";
+                const String NameProductCodeInDependencies = @"";
                 const String NameDspName = @"DisplayName";
                 const String RegUninstall = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\";
-                const String ProductVersion = @"DisplayVersion";
+                const String NameDisplayVersion = @"DisplayVersion";
 
                 Microsoft.Win32.RegistryKey depKey = RegistryWrap.OpenRegistryKey(RegistryWrap.KeyLocation.ClassesRoot, DependencyKey);
                 if (depKey != null)
                 {
                     // Read from
-                    object pcode = depKey.GetValue(NameProductCodeInDepencies);
+                    object pcode = depKey.GetValue(NameProductCodeInDependencies);
                     SessionExt.Log(session, String.Format("SetActualProductVersion: {0}", pcode));
                     object dspName = depKey.GetValue(NameDspName);
                     SessionExt.Log(session, String.Format("SetActualProductVersion: {0}", dspName));
@@ -370,7 +370,7 @@ namespace Torlatix.Install.FineReader.InstallTools
                     {
                         // Overwrites the DisplayVersion shown in Programs and Features with this
                         // package's ProductVersion.
-                        regUninstall.SetValue(ProductVersion, versionStr);                    
+                        regUninstall.SetValue(NameDisplayVersion, versionStr);                    
                         SessionExt.Log(session, "SetActualProductVersion set version: " + versionStr);
                         regUninstall.Close();
                     }
